@@ -1,0 +1,8 @@
+public enum Attr
+{
+    PhyAtt,
+    MagAtt,
+    MeleeAtt,
+    RangeAtt,
+    MoneyDropRate
+}
