@@ -12,7 +12,7 @@ using Object = UnityEngine.Object;
 
 // Each test starts on the title scene that the example builds, from empty prefs and saves and a
 // fresh score file, and drives it through the example's commands.
-public abstract class GameTest
+public abstract class GameTest : IDisposable
 {
     static GameTest() => Host.Start();
 
@@ -26,6 +26,8 @@ public abstract class GameTest
         UnityEngine.Random.InitState(7);
         LoadTitle();
     }
+
+    public void Dispose() => Directory.Delete(Application.persistentDataPath, true);
 
     protected static void LoadTitle()
     {
