@@ -7,12 +7,11 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        const float Width = 1920, Height = 1080;
-        public float orthographicSize = 5;
+        const float Width = 1920, Height = 1080, OrthographicSize = 5;
 
         public static Camera main => GameObject.FindWithTag("MainCamera")?.GetComponent<Camera>();
 
-        float PixelsPerUnit => Height / (2 * orthographicSize);
+        float PixelsPerUnit => Height / (2 * OrthographicSize);
 
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
