@@ -14,6 +14,7 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+        static readonly Dictionary<string, string[]> folders = new Dictionary<string, string[]>();
         static readonly JsonSerializerOptions json = new JsonSerializerOptions
         {
             IncludeFields = true,
@@ -55,11 +56,15 @@ namespace UnityEngine
             return asset;
         }
 
+        // The scripts look configs up every frame, so each folder is listed once.
         public static T[] LoadAll<T>(string path) where T : Object
         {
             path = path.TrimEnd('/');
             var dir = Path.Combine(Application.dataPath, "Resources", path);
-            var files = Directory.Exists(dir) ? Directory.GetFiles(dir).Select(f => path + "/" + Path.GetFileNameWithoutExtension(f)) : new string[0];
+            if (!folders.TryGetValue(dir, out var files))
+            {
+                files = folders[dir] = Directory.Exists(dir) ? Directory.GetFiles(dir).Select(f => path + "/" + Path.GetFileNameWithoutExtension(f)).ToArray() : new string[0];
+            }
             return files.Concat(assets.Keys.Where(k => Path.GetDirectoryName(k) == path)).Distinct()
                 .OrderBy(p => p, StringComparer.Ordinal).Select(Load<T>).Where(a => a != null).ToArray();
         }
