@@ -14,6 +14,7 @@ public static class Host
 {
     public const float FrameTime = 1f / 30;
     public static bool Quit;
+    static bool loaded;
 
     public static void Main()
     {
@@ -29,6 +30,7 @@ public static class Host
     {
         Scenes.Register();
         Application.quitting += () => Quit = true;
+        SceneManager.sceneLoaded += scene => loaded = true;
         SceneManager.LoadScene(0);
         // One frame loads the title scene, the next starts it.
         Wait(2 * FrameTime);
@@ -51,6 +53,7 @@ public static class Host
     public static string Do(string line)
     {
         var w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        loaded = false;
         try
         {
             switch (w.FirstOrDefault())
@@ -110,6 +113,11 @@ public static class Host
                     return $"unknown command: {w[0]}\n";
             }
             PlayerLoop.Frame(FrameTime);
+            if (loaded)
+            {
+                // A scene was loaded at the end of that frame: one more starts it, as a user can't act sooner.
+                PlayerLoop.Frame(FrameTime);
+            }
             return "";
         }
         catch (Exception e)

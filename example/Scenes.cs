@@ -292,6 +292,10 @@ public static class Scenes
         Make<Button>("Exit", end).onClick.AddListener(p.Exit);
         Make<Button>("WeiBo", end).onClick.AddListener(p.WeiBo);
         Make<Button>("ToTitle", settings.transform).onClick.AddListener(p.ToTitle);
+        var speed = Make<Slider>("GameSpeed", canvas);
+        speed.maxValue = 2;
+        speed.value = 1;
+        speed.onValueChanged.AddListener(p.SetTime);
 
         var master = Make("LevelMaster", null, typeof(LevelMaster)).GetComponent<LevelMaster>();
         master.SpawnSLot = Make("SpawnSLot", null).transform;

@@ -73,10 +73,14 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1, pitch = 1;
-        // How many times it was started, since nothing is heard.
+        // How many times it was started; nothing is heard, so the clip is logged.
         public int plays;
 
-        public void Play() => plays++;
+        public void Play()
+        {
+            plays++;
+            Debug.Log("Play " + clip?.name);
+        }
     }
 
     public class AudioListener : Behaviour

@@ -30,6 +30,14 @@ public class BattleTests : GameTest
     }
 
     [Fact]
+    public void The_game_speed_slider_scales_time()
+    {
+        var p = Battle();
+        Do("set GameSpeed 0.5", "axis Horizontal 1", "wait 0.5", "axis Horizontal 0");
+        Assert.Equal(1.5f, p.transform.position.x, 1);
+    }
+
+    [Fact]
     public void Beam_on_position_shots_and_every_agents_skill()
     {
         var p = Battle();
