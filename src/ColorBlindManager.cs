@@ -15,12 +15,13 @@ public class ColorBlindManager : MonoBehaviour
     }
     void Update()
     {
-        // A missing "Volume" key reads as 0, muting audio until a value is saved.
-        V = PlayerPrefs.GetFloat("Volume"); //Volume
+        // Missing keys read as Title's first-run defaults, so audio isn't muted before a value is
+        // saved.
+        V = PlayerPrefs.GetFloat("Volume", 0.5f); //Volume
         AudioListener.volume = V;
         // Post-processing needs Quality above 1; particles need only above 0.
-        Volume.enabled = PlayerPrefs.GetFloat("Quality") > 1; //Quality
-        CameraParticles.SetActive(PlayerPrefs.GetFloat("Quality") > 0);
+        Volume.enabled = PlayerPrefs.GetFloat("Quality", 3) > 1; //Quality
+        CameraParticles.SetActive(PlayerPrefs.GetFloat("Quality", 3) > 0);
         
         
 

@@ -44,7 +44,8 @@ public class Enemy : MonoBehaviour
 
     private void Attack()
     {
-        Attco = StartCoroutine(AttCo());
+        // Only an attack that is due is started and kept, so that Hit can cancel its wind-up.
+        if (AttackTimer > AttackInterval) Attco = StartCoroutine(AttCo());
     }
 
     private void Bullet()

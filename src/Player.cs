@@ -294,7 +294,7 @@ public class Player : MonoBehaviour
         Leg1.enabled = true;
         Leg2.enabled = true;
         hand.enabled = true;
-        if (HoldToggleObject != null) Destroy(HoldToggleObject);
+        HoldToggle(false);
         // Buff effects live as children named with "Buff". Removing them here keeps the old
         // agent's visuals from lingering.
         foreach (Transform item in transform)
@@ -533,13 +533,14 @@ public class Player : MonoBehaviour
 
     private IEnumerator HoldToggleMp()
     {
-        while (true)
+        while (CheckAmmo())
         {
             // Shots fire continuously, draining one mp every AttackInterval until
-            // HoldToggle(false) stops the coroutine. This counter has no lower bound.
+            // HoldToggle(false) stops the coroutine or the ammo runs out, which ends the beam.
             StatusSave[CurrentName].mp--;
             yield return new WaitForSeconds(Config.AttackInterval);
         }
+        HoldToggle(false);
     }
     public GameObject HoldToggleObject;
     Coroutine HoldToggleCoroutine;
@@ -547,9 +548,9 @@ public class Player : MonoBehaviour
     {
         if (isOn)
         {
-            // The guard keeps a held button from spawning a new beam every frame. Only one toggle
-            // object and one drain coroutine exist at a time.
-            if (HoldToggleObject == null)
+            // The guard keeps a held button from spawning a new beam every frame, or one without
+            // ammo. Only one toggle object and one drain coroutine exist at a time.
+            if (HoldToggleObject == null && CheckAmmo())
             {
                 // SPAttackMod selects the enhanced effect only when the beam is created.
                 // ActiveSPAttack therefore restarts the beam when the mode ends.

@@ -34,7 +34,7 @@ public class XMLManager
         var path = Application.dataPath + "/StreamingAssets/XML/Score.xml";
         // FileMode.Open throws when Score.xml is absent, so LoadItem needs a prior SaveItem or a
         // shipped file.
-        var fileStream = new FileStream(path, FileMode.Open);
+        using var fileStream = new FileStream(path, FileMode.Open);
         // DTDs are refused and no external resolver is used, so the file can't pull in outside
         // entities.
         var settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null };

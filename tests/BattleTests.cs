@@ -50,12 +50,24 @@ public class BattleTests : GameTest
         Assert.True(p.CurrentState.mp < 100);
         Do("button Fire1 0", "wait 0.1");
         Assert.True(p.HoldToggleObject == null);
+        // The beam ends with its ammo and stays off without it.
+        p.CurrentState.mp = 2;
+        Do("button Fire1 1", "wait 1");
+        p.HoldToggle(true);
+        Assert.True(p.HoldToggleObject == null);
+        Assert.Equal(0, p.CurrentState.mp);
+        // Switching away from a held beam stops its drain.
+        p.CurrentState.mp = 100;
+        Do("wait 0.1");
+        Assert.True(p.HoldToggleObject != null);
 
         Switch(p, "YH");
-        Do("wait 0.7");
+        Do("button Fire1 0", "wait 0.7");
+        Assert.Equal(50, p.CurrentState.mp);
+        var hp = e.Hp;
         Tap("Fire1");
         Do("wait 0.1");
-        Assert.Equal(1000 - 6 - 20, e.Hp);
+        Assert.Equal(hp - 20, e.Hp);
         Assert.Equal(e.transform.position, GameObject.Find("Bullet(Clone)").GetComponentInChildren<AttackTrigger>().transform.position);
 
         p.GMMode = true;

@@ -26,6 +26,17 @@ public class EnemyTests : GameTest
         var melee = Spawn("12", 0.5f, 5);
         Do("wait 2.3");
         Assert.Equal(10 - 2, p.CurrentState.hp);
+        // A hit during the wind-up cancels the blow.
+        var animator = melee.GetComponent<Animator>();
+        animator.lastTrigger = null;
+        while (animator.lastTrigger != "Attack")
+        {
+            Do("wait 0.03");
+        }
+        Do("wait 0.03");
+        melee.Hit(1);
+        Do("wait 0.3");
+        Assert.Equal(10 - 2, p.CurrentState.hp);
         Object.Destroy(melee.gameObject);
         Spawn("31", 4, 5);
         Do("wait 3.2");
