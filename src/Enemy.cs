@@ -70,7 +70,7 @@ public class Enemy : MonoBehaviour
             Animator.SetTrigger("Attack");
             AttackTimer = 0f;
             // The damage lands about one sixth of a second after the Attack trigger.
-            yield return new WaitForSeconds(0.166666667f * 1f);
+            yield return new WaitForSeconds(0.166666667f);
             switch (Type)
             {
                 case EnemyType.Melee:
@@ -205,7 +205,7 @@ public class Enemy : MonoBehaviour
             dmgMod *= (1f + player.AttrSatus[Attr.RangeAtt]);
         }
 
-        PiaoZi.instance.DMG(dmgMod, transform.position + Vector3.up * 1f, isMagic);
+        PiaoZi.instance.DMG(dmgMod, transform.position + Vector3.up, isMagic);
 
         Hp -= dmgMod;
         if (Hp <= 0)

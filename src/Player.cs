@@ -490,7 +490,7 @@ public class Player : MonoBehaviour
         }
 
         Point.text = string.Format("{0:F0}", score);
-        Hp.fillAmount = (float)CurrentState.hp / (float)Config.hpMax;
+        Hp.fillAmount = (float)CurrentState.hp / Config.hpMax;
         HpT.text = string.Format("{0}/{1}", CurrentState.hp, Config.hpMax);
         CurrentMoney.text = $"{score}";
         // Jessica's ammo is shown as infinite, but mp is still tracked and spent.
@@ -502,7 +502,7 @@ public class Player : MonoBehaviour
         else
         {
             MpT.text = string.Format("{0}/{1}", CurrentState.mp, Config.mpMax);
-            Mp.fillAmount = (float)CurrentState.mp / (float)Config.mpMax;
+            Mp.fillAmount = (float)CurrentState.mp / Config.mpMax;
         }
         // The player is kept inside the arena box: x from -13 to 13 and y from -2.5 to 12.5.
         if (transform.position.x >= 13)
@@ -673,7 +673,7 @@ public class Player : MonoBehaviour
         }
         XMLManager.AddScore(new ScoreInfo()
         {
-            Score = (int)(score),
+            Score = (int)score,
             KillCount = Killcount,
             Time = $"{DateTime.Now}"
         });
