@@ -68,9 +68,9 @@ public class LevelMaster : MonoBehaviour
 
     private void AddEnemey(string EName)
     {
-        var go0 = Resources.Load<GameObject>("Enemy/"+EName);
+        var prefab = Resources.Load<GameObject>("Enemy/"+EName);
         Debug.Log(EName);
-        var go = Instantiate(go0);
+        var go = Instantiate(prefab);
         // Needs at least one child under SpawnSLot, since Random.Range(0, 0) returns 0 and the
         // index then fails.
         var IdxPos = UnityEngine.Random.Range(0,SpawnPos.Count);

@@ -24,8 +24,8 @@ public class PiaoZi : MonoBehaviour
     {
         // Damage numbers appear only when the "PiaoZi" PlayerPrefs setting is non-zero; it is off
         // by default.
-        var action = PlayerPrefs.GetInt("PiaoZi",0);
-        if(action == 0)
+        var show = PlayerPrefs.GetInt("PiaoZi",0);
+        if(show == 0)
         {
             return;
         }

@@ -278,8 +278,8 @@ public class Player : MonoBehaviour
         SPAttackMod = false;
         if (HoldEffect != null) Destroy(HoldEffect);
         FreshModel(PlayerName);
-        string[] n = new string[] { "CN_023", "CN_024" };
-        Utils.Audio("Effect/" + PlayerName + "/" + n[UnityEngine.Random.Range(0, n.Length)]);
+        string[] voices = new string[] { "CN_023", "CN_024" };
+        Utils.Audio("Effect/" + PlayerName + "/" + voices[UnityEngine.Random.Range(0, voices.Length)]);
         // The delayed bullets of the leaving agent are stopped so they don't spawn with the new
         // agent's Config and prefabs.
         foreach (var item in SkillCoList)
@@ -764,8 +764,8 @@ public class Player : MonoBehaviour
     void Skill()
     {
         if (!CanSkill) return;
-        string[] n = new string[] { "CN_025", "CN_026", "CN_027", "CN_028" };
-        Utils.Audio("Effect/" + Config.AgentName + "/" + n[UnityEngine.Random.Range(0, n.Length)]);
+        string[] voices = new string[] { "CN_025", "CN_026", "CN_027", "CN_028" };
+        Utils.Audio("Effect/" + Config.AgentName + "/" + voices[UnityEngine.Random.Range(0, voices.Length)]);
         SkillCoolDown();
         if (Config.isMelee)
         {
@@ -846,14 +846,14 @@ public class Player : MonoBehaviour
         }
         else
         {
-            string aM = "Muzzle", aB = "";
+            string muzzle = "Muzzle", bullet = "";
             if (SPAttackMod)
             {
-                aM = "Muzzle1";
-                aB = "Bullet1";
+                muzzle = "Muzzle1";
+                bullet = "Bullet1";
             }
-            Muzzle(aM);
-            Bullet(aB, Config.Spread, Config.BulletCount, Config.BulletInterval);
+            Muzzle(muzzle);
+            Bullet(bullet, Config.Spread, Config.BulletCount, Config.BulletInterval);
         }
     }
     void SkillChangeHand(float time)
