@@ -34,7 +34,7 @@ public class Enemy : MonoBehaviour
     private void Start()
     {
         // Score value and max HP both come from the inspector Hp, so any value set on point is
-        // replaced. AddEnemey scales Hp only after Start, so HpMax and point keep the unscaled
+        // replaced. AddEnemey scales Hp before Start runs, so HpMax and point take the scaled
         // value.
         point = Hp; HpMax = Hp;
         SpriteRenderer = GetComponentInChildren<SpriteRenderer>();
